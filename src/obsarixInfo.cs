@@ -559,7 +559,7 @@ namespace PrideNex
                             IsClose = "1";
                         }
 
-                        tspan = new TimeSpan(0, 0, _time);
+                        GetTime(stringData);
                     }
 
                     // A 102 reply shows both buttons and is passed to GetJsonValue. The answer
