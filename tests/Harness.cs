@@ -47,10 +47,9 @@ namespace PrideNex.Tests
         }
 
         /// <summary>When a dialog of type T is shown (and when holds), act on it once.</summary>
-        public Harness On<T>(Action<T> act, Func<T, bool> when = null) where T : Form
+        public void On<T>(Action<T> act, Func<T, bool> when = null) where T : Form
         {
             steps.Add(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f is T && f.Visible && (when == null || when((T)f)), f => act((T)f)));
-            return this;
         }
 
         public static Control Find(Form form, string name)
