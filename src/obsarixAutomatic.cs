@@ -23,11 +23,6 @@ namespace PrideNex
             value = txtValue.Text.Trim();
             DialogResult = DialogResult.OK;
         }
-
-        private void btnCancel_Click(object sender, EventArgs e)
-        {
-            DialogResult = DialogResult.Cancel;
-        }
         #endregion
 
         #region InitializeComponent
@@ -71,7 +66,7 @@ namespace PrideNex
             this.btnCancel.Size = new System.Drawing.Size(90, 28);
             this.btnCancel.TabIndex = 2;
             this.btnCancel.Text = "取消";
-            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // 
             // obsarixAutomatic
             // 

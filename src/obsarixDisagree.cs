@@ -39,11 +39,6 @@ namespace PrideNex
             value103 = "103|0|" + txtAnswer.Text.Trim();
             DialogResult = DialogResult.OK;
         }
-
-        private void btnCancel_Click(object sender, EventArgs e)
-        {
-            DialogResult = DialogResult.Cancel;
-        }
         #endregion
 
         #region InitializeComponent
@@ -113,7 +108,7 @@ namespace PrideNex
             this.btnCancel.Size = new System.Drawing.Size(110, 28);
             this.btnCancel.TabIndex = 3;
             this.btnCancel.Text = "返回修改";
-            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // 
             // obsarixDisagree
             // 

@@ -52,11 +52,6 @@ namespace PrideNex.Stubs
             }) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            listener.Close();
-        }
-
         void Answer(HttpListenerContext context)
         {
             try
