@@ -41,6 +41,11 @@ namespace PrideNex
             DeptName = DeptNameList;
             DoctorName = doctorNameList;
             UniqueName = uniqueNameList;
+            // The review state is static, so each new dialog starts it afresh.
+            IsClose = "0";
+            _time = 0;
+            Json = string.Empty;
+            Warning = string.Empty;
             InitializeComponent();
         }
         /// <summary>
@@ -618,13 +623,14 @@ namespace PrideNex
                 LogFile.WriteLog(path, E.ToString());
                 // Any exception in this method ends up here and is treated as a pass. This
                 // includes a bad IP, a receive timeout or a malformed reply. GetJsonValue("102|1")
-                // sets DialogResult OK and closes the dialog.
+                // sets DialogResult OK and closes the dialog, and IsClose "1" tells the caller so.
+                IsClose = "1";
                 string value = GetJsonValue("102|1");
             }
         }
         /// <summary>
-        /// These statics are shared by every instance of the dialog. A later dialog starts with the
-        /// previous one's _time, IsClose and last reply.
+        /// These statics are shared by every instance of the dialog. The constructor resets _time and
+        /// IsClose for each new dialog.
         /// </summary>
         private static string stringData = string.Empty;
         private static int _time = 0;

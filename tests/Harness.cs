@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PrideNex.Stubs;
@@ -65,8 +64,6 @@ namespace PrideNex.Tests
         /// <summary>Runs the example with args and returns what it prints: the DialogResult.</summary>
         public string Run(params string[] args)
         {
-            typeof(obsarixInfo).GetField("IsClose", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "0");
-            typeof(obsarixInfo).GetField("_time", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             if (Directory.Exists(Base + "checklog"))
                 Directory.Delete(Base + "checklog", true);
             int next = 0;

@@ -75,11 +75,13 @@ namespace PrideNex.Tests
         }
 
         [Theory]
-        [InlineData("btnOK", "OK", "105|a|b|c|d|理由$")]
-        [InlineData("btnCancel", "Cancel", "102|22|")]
-        public void Other104ReplyAsksTheDoctor(string button, string result, string message)
+        [InlineData("104|0|a|b|c|d|", "btnOK", "OK", "105|a|b|c|d|理由$")]
+        [InlineData("104|0|a|b|c|d|", "btnCancel", "Cancel", "102|22|")]
+        // A reply too short for a 105 message fails, which passes, and nothing is withdrawn.
+        [InlineData("104|0|a", "btnOK", "OK", "104||")]
+        public void Other104ReplyAsksTheDoctor(string reply, string button, string result, string message)
         {
-            using (Harness h = new Harness("1", "104=104|0|a|b|c|d|"))
+            using (Harness h = new Harness("1", "104=" + reply))
             {
                 h.On<obsarixAutomatic>(f => { Harness.Find(f, "txtValue").Text = "理由"; Harness.Click(f, button); });
                 Assert.Equal(result, h.Run("1001", "", "1", "1", "0101"));
@@ -93,6 +95,23 @@ namespace PrideNex.Tests
             Harness h = new Harness("1");
             h.Dispose();
             Assert.Equal("Cancel", h.Run("1001", "", "1", "1", "0101"));
+        }
+
+        [Fact]
+        public void NextDialogStartsItsReviewAfresh()
+        {
+            using (Harness h = new Harness("1", "104=104|1", "101=101|zy|0101|0|"))
+            {
+                h.On<obsarixInfo>(f => Harness.Click(f, Back));
+                Assert.Equal("OK", h.Run("1001", "", "1", "1", "0101"));
+            }
+            // A reply without 104 ends the next dialog, whose patient has no warnings to send.
+            using (Harness h = new Harness("1", "104=忙"))
+            {
+                Assert.Equal("Cancel", h.Run("3003", "MZ3003", "1", "1", "0101"));
+                Assert.True(h.Received("104||||$"));
+                Assert.True(h.Received("102|22|||$"));
+            }
         }
 
         [Theory]
