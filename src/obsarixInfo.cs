@@ -455,13 +455,13 @@ namespace PrideNex
         /// </summary>
         private void StartSocketClient(string[] json)
         {
+            Stateobject stobj = new Stateobject();
             try
             {
                 // The IP setting must be a literal address, since IPAddress.Parse does not resolve
                 // host names.
                 IPAddress ipAddress = IPAddress.Parse(Ini.ReadString("IP", "value", ""));//接受远程IP，实例化IPAddress
                 IPEndPoint ipEndPoint = new IPEndPoint(ipAddress, int.Parse(Ini.ReadString("Port", "value", "").Trim()));//将地址绑定到网络终结点上
-                Stateobject stobj = new Stateobject();
                 stobj.data = new byte[1024];
                 stobj.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 try
@@ -474,6 +474,7 @@ namespace PrideNex
                 {
                     // On a failed connect the review button is hidden and IsClose is left
                     // unchanged. The caller then decides from IsClose.
+                    stobj.socket.Close();
                     btnCheck.Visible = false;
                     button1.BackgroundImage = PrideNex.Properties.Resources.关闭;
                     return;
@@ -571,7 +572,7 @@ namespace PrideNex
                     // returned replaces json[1], so the next pass sends it in place of the "103"
                     // placeholder. If the message just sent contained "103|", i-- makes the loop
                     // send the new json[1] again.
-                    if (stringData.Contains("102|"))
+                    else if (stringData.Contains("102|"))
                     {
                         btnCheck.Visible = true;
                         button1.Visible = true;
@@ -588,7 +589,7 @@ namespace PrideNex
                         }
                     }
 
-                    if (stringData.Contains("104"))
+                    else if (stringData.Contains("104"))
                     {
                         // "104|1" sets IsClose to "2" so DoCheck goes on to the focus and 101
                         // steps. Any other 104 reply needs at least six '|' fields. Fields 2 to 5,
@@ -621,6 +622,8 @@ namespace PrideNex
             catch (Exception E)
             {
                 LogFile.WriteLog(path, E.ToString());
+                if (stobj.socket != null)
+                    stobj.socket.Close();
                 // Any exception in this method ends up here and is treated as a pass. This
                 // includes a bad IP, a receive timeout or a malformed reply. GetJsonValue("102|1")
                 // sets DialogResult OK and closes the dialog, and IsClose "1" tells the caller so.
@@ -684,7 +687,7 @@ namespace PrideNex
         {
             // The timer counts down one second per tick and closes as OK on the tick after the
             // label shows 0.
-            if (tspan.TotalSeconds < 0)
+            if (tspan.TotalSeconds <= 0)
             {
                 LogFile.WriteLog(path, "超时通过");
                 timer1.Enabled = false;
@@ -695,8 +698,7 @@ namespace PrideNex
             else
             {
                 tspan = tspan.Subtract(new TimeSpan(0, 0, 1));
-                // Only the seconds component is shown, so 90 s remaining displays as "30秒".
-                lbTime.Text = tspan.Seconds.ToString() + "秒";
+                lbTime.Text = ((int)tspan.TotalSeconds).ToString() + "秒";
             }
         }
 
