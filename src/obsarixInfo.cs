@@ -382,7 +382,7 @@ namespace PrideNex
 
                 StateObject state = new StateObject();
                 state.workSocket = client;
-                client.BeginReceive(state.buffer, 0, 256, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+                client.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
             }
             catch (Exception E)
             {
@@ -400,7 +400,7 @@ namespace PrideNex
                 if (read > 0)
                 {
                     state.sb.Append(Encoding.GetEncoding("gb2312").GetString(state.buffer, 0, read));
-                    client.BeginReceive(state.buffer, 0, 256, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+                    client.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
                     response = state.sb.ToString();
                     receiveDone.Set();
                 }
