@@ -73,7 +73,6 @@ namespace PrideNex
         #region ObsarixInfo_Load
         public void ObsarixInfo_Load(object sender, EventArgs e)
         {
-            string ip = Ini.ReadString("IP", "value", "");
             lbtitle.Text = "审方";
             // An empty patient id leaves the dialog open with nothing listed.
             if (string.IsNullOrEmpty(patientId))
@@ -286,7 +285,7 @@ namespace PrideNex
 
             catch (Exception E)
             {
-                MessageBox.Show(E.Message.ToString());
+                MessageBox.Show(E.Message);
             }
         }
 
@@ -312,7 +311,7 @@ namespace PrideNex
             }
             catch (Exception E)
             {
-                LogFile.WriteLog(path, E.Message.ToString());
+                LogFile.WriteLog(path, E.Message);
             }
         }
         #endregion
@@ -371,7 +370,7 @@ namespace PrideNex
             }
             catch (Exception E)
             {
-                LogFile.WriteLog(path, E.Message.ToString());
+                LogFile.WriteLog(path, E.Message);
             }
         }
 
@@ -386,7 +385,7 @@ namespace PrideNex
             }
             catch (Exception E)
             {
-                LogFile.WriteLog(path, E.Message.ToString());
+                LogFile.WriteLog(path, E.Message);
             }
         }
 
@@ -415,7 +414,7 @@ namespace PrideNex
             }
             catch (Exception E)
             {
-                LogFile.WriteLog(path, E.Message.ToString());
+                LogFile.WriteLog(path, E.Message);
             }
         }
 
@@ -430,12 +429,12 @@ namespace PrideNex
             try
             {
                 Socket client = (Socket)ar.AsyncState;
-                int bytesSend = client.EndSend(ar);
+                client.EndSend(ar);
                 sendDone.Set();
             }
             catch (Exception E)
             {
-                LogFile.WriteLog(path, E.Message.ToString());
+                LogFile.WriteLog(path, E.Message);
             }
         }
 
@@ -486,7 +485,7 @@ namespace PrideNex
                     // locally as a pass.
                     if (json[i].Contains("102|1|") == true && _time <= 0)
                     {
-                        string value = GetJsonValue("102|1");
+                        GetJsonValue("102|1");
                         break;
                     }
 
@@ -504,7 +503,7 @@ namespace PrideNex
                     // OK.
                     if (json[i].Contains("103|0") == true)
                     {
-                        string value = GetJsonValue("102|1");
+                        GetJsonValue("102|1");
                         break;
                     }
 
@@ -557,7 +556,7 @@ namespace PrideNex
                         // int.Parse throw, which is caught as a pass.
                         stringData = stringData.Substring(stringData.IndexOf("101"));
                         string[] strnum = stringData.Split('|');
-                        _time = int.Parse(strnum[3].ToString());
+                        _time = int.Parse(strnum[3]);
                         if (_time <= 0)
                         {
                             btnCheck.Visible = false;
@@ -604,7 +603,7 @@ namespace PrideNex
                         string[] ResV = stringData.Split('|');
                         if (yb.ShowDialog() == DialogResult.OK)
                         {
-                            json[1] = "105|" + ResV[2].ToString() + "|" + ResV[3].ToString() + "|" + ResV[4].ToString() + "|" + ResV[5].ToString() + "|" + yb.value + "$";
+                            json[1] = "105|" + ResV[2] + "|" + ResV[3] + "|" + ResV[4] + "|" + ResV[5] + "|" + yb.value + "$";
                         }
                         else
                         {
@@ -628,7 +627,7 @@ namespace PrideNex
                 // includes a bad IP, a receive timeout or a malformed reply. GetJsonValue("102|1")
                 // sets DialogResult OK and closes the dialog, and IsClose "1" tells the caller so.
                 IsClose = "1";
-                string value = GetJsonValue("102|1");
+                GetJsonValue("102|1");
             }
         }
         /// <summary>
@@ -663,7 +662,7 @@ namespace PrideNex
         private void GetTime(string time)
         {
             string[] str = time.Split('|');
-            int time_out = int.Parse(str[3].ToString());
+            int time_out = int.Parse(str[3]);
             tspan = new TimeSpan(0, 0, time_out);
             timer1.Interval = 1000;
             timer1.Enabled = true;
@@ -711,7 +710,7 @@ namespace PrideNex
         private string GetJsonValue(string value)
         {
             string[] val = value.Split('|');
-            if (val[1].ToString() == "1")
+            if (val[1] == "1")
             {
                 DialogResult = DialogResult.OK;
                 Dispose();
