@@ -190,10 +190,10 @@ namespace PrideNex
 
                     // IsClose is static and starts as "0". Only a "104|1" reply sets it to "2" and
                     // lets the dialog continue. Any other outcome, including a failed connect,
-                    // ends the dialog here through button1_Click.
+                    // ends the dialog here through btnBack_Click.
                     if (IsClose == "1" || IsClose == "0")
                     {
-                        button1_Click(null, null);
+                        btnBack_Click(null, null);
                         return;
                     }
 
@@ -475,7 +475,7 @@ namespace PrideNex
                     // unchanged. The caller then decides from IsClose.
                     stobj.socket.Close();
                     btnCheck.Visible = false;
-                    button1.BackgroundImage = PrideNex.Properties.Resources.关闭;
+                    btnBack.BackgroundImage = PrideNex.Properties.Resources.关闭;
                     return;
                 }
                 for (int i = 0; i < json.Length; i++)
@@ -523,7 +523,7 @@ namespace PrideNex
                     {
                         lbtitle.Focus();//焦点交给lb解决闪烁问题
                         btnCheck.Visible = false;
-                        button1.Visible = false;
+                        btnBack.Visible = false;
                     }
 
                     #region 超时时间
@@ -560,7 +560,7 @@ namespace PrideNex
                         if (_time <= 0)
                         {
                             btnCheck.Visible = false;
-                            button1.BackgroundImage = PrideNex.Properties.Resources.关闭;
+                            btnBack.BackgroundImage = PrideNex.Properties.Resources.关闭;
                             IsClose = "1";
                         }
 
@@ -574,7 +574,7 @@ namespace PrideNex
                     else if (stringData.Contains("102|"))
                     {
                         btnCheck.Visible = true;
-                        button1.Visible = true;
+                        btnBack.Visible = true;
                         string value = GetJsonValue(stringData);
                         if (value == "1" || value == "0")
                         {
@@ -743,7 +743,7 @@ namespace PrideNex
         /// IsClose "1" means the server already concluded, so back returns OK. Otherwise the 102|22
         /// withdrawal is sent first and the result is Cancel.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void btnBack_Click(object sender, EventArgs e)
         {
             if (IsClose == "1")
             {
@@ -779,7 +779,7 @@ namespace PrideNex
             this.lbtitle = new System.Windows.Forms.Label();
             this.panel3 = new System.Windows.Forms.Panel();
             this.btnCheck = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnBack = new System.Windows.Forms.Button();
             this.Pan_Naire = new System.Windows.Forms.Panel();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.panel1.SuspendLayout();
@@ -824,7 +824,7 @@ namespace PrideNex
             // 
             this.panel3.BackColor = System.Drawing.Color.White;
             this.panel3.Controls.Add(this.btnCheck);
-            this.panel3.Controls.Add(this.button1);
+            this.panel3.Controls.Add(this.btnBack);
             this.panel3.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.panel3.Location = new System.Drawing.Point(0, 394);
             this.panel3.Name = "panel3";
@@ -844,18 +844,18 @@ namespace PrideNex
             this.btnCheck.UseVisualStyleBackColor = true;
             this.btnCheck.Click += new System.EventHandler(this.btnCheck_Click);
             // 
-            // button1
+            // btnBack
             // 
-            this.button1.BackgroundImage = global::PrideNex.Properties.Resources.返回;
-            this.button1.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
-            this.button1.FlatAppearance.BorderSize = 0;
-            this.button1.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.button1.Location = new System.Drawing.Point(369, 3);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(112, 33);
-            this.button1.TabIndex = 0;
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnBack.BackgroundImage = global::PrideNex.Properties.Resources.返回;
+            this.btnBack.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+            this.btnBack.FlatAppearance.BorderSize = 0;
+            this.btnBack.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnBack.Location = new System.Drawing.Point(369, 3);
+            this.btnBack.Name = "btnBack";
+            this.btnBack.Size = new System.Drawing.Size(112, 33);
+            this.btnBack.TabIndex = 0;
+            this.btnBack.UseVisualStyleBackColor = true;
+            this.btnBack.Click += new System.EventHandler(this.btnBack_Click);
             // 
             // Pan_Naire
             // 
@@ -896,7 +896,7 @@ namespace PrideNex
         private System.Windows.Forms.Panel Pan_Naire;
         private System.Windows.Forms.Label lbtitle;
         private System.Windows.Forms.Button btnCheck;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button btnBack;
         private System.Windows.Forms.Label lbTime;
         private System.Windows.Forms.Timer timer1;
     }

@@ -8,7 +8,7 @@ namespace PrideNex.Tests
     /// <summary>One test a job of JOBS.md, run from the example against the stand-ins.</summary>
     public class JobTests
     {
-        const string Back = "button1", Ask = "btnCheck";
+        const string Back = "btnBack", Ask = "btnCheck";
 
         static string[] Rows(obsarixInfo form)
         {
