@@ -5,8 +5,8 @@ using Xunit;
 
 namespace PrideNex.Tests
 {
-    /// <summary>One test a job of JOBS.md, run from the example against the stand-ins.</summary>
-    public class JobTests
+    /// <summary>What the dialog does, run from the example against the stand-ins.</summary>
+    public class DialogTests
     {
         const string Back = "btnBack", Ask = "btnCheck";
 
